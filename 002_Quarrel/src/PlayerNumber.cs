@@ -1,0 +1,7 @@
+namespace Quarrel
+{
+    /// <summary>
+    /// Identifies which of the two players a character belongs to.
+    /// </summary>
+    public enum PlayerNumber{First,Second}
+}
