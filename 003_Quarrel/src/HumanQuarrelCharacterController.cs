@@ -12,7 +12,7 @@ namespace Quarrel
     {
         public enum KeyBoardSettings
         {
-            Type1, Type2
+            Type1, Type2, Player1 = Type1, Player2 = Type2
         }
 
         public static Microsoft.DirectX.DirectInput.Device InputDevice = null;

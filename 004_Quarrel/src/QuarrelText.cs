@@ -103,7 +103,9 @@ namespace Quarrel
         {
             Selected,
             Unselected,
-            Disabled
+            Disabled,
+            NotSelected = Unselected,
+            Decoration = Disabled
         }
         public QuarrelTextState state;
 
