@@ -30,7 +30,7 @@ namespace Quarrel
 
     /// <summary>
     /// This is the main window. CurrentScene drives the menu flow, every menu text is created once
-    /// in the constructor, and each fight step runs from the paint handler.
+    /// in the constructor, and each fight step runs from the timer tick.
     /// </summary>
     public class Form1 : Form
     {
@@ -228,14 +228,15 @@ namespace Quarrel
 
             HumanQuarrelCharacterController.InitInputDevice(this);
 
-            // The timer is enabled last, after every field the paint handler reads has been set.
+            // The timer is enabled last, after every field the tick reads has been set.
             timer1.Enabled = true;
         }
 
         private void timer1_Tick(object sender, EventArgs e)
         {
-            // Invalidate only queues a repaint. The frame itself is built in pictureBox1_Paint.
-            pictureBox1.Invalidate();
+            // Each tick builds one frame. Setting pictureBox1.Image repaints the picture box, so
+            // the frame must not be built from its Paint event, or every paint would queue the next.
+            pictureBox1_Paint(sender, null);
         }
 
         private void DrawStageAndPlayers(Graphics g)
@@ -268,14 +269,14 @@ namespace Quarrel
 
         private void pictureBox1_Paint(object sender, PaintEventArgs e)
         {
-            // Each paint produces a new bitmap that becomes pictureBox1.Image. The screenshot key
+            // Each tick produces a new bitmap that becomes pictureBox1.Image. The screenshot key
             // saves that image, so a screenshot holds the last frame built here.
             Bitmap b = new Bitmap(pictureBox1.Width, pictureBox1.Height);
             Graphics g = Graphics.FromImage(b);
 
-            // The fight logic runs inside the paint handler. The fight advances once per repaint,
-            // which is about 20 steps per second with the 50 ms timer. Any extra repaint, such as
-            // the window being uncovered, advances it as well.
+            // The fight logic runs here, once per timer tick, which is about 20 steps per second
+            // with the 50 ms timer. A repaint, such as the window being uncovered, only shows the
+            // last frame again.
             switch (CurrentScene)
             {
                 case SceneName.Violence:
@@ -566,15 +567,15 @@ namespace Quarrel
                                         CurrentScene = SceneName.Violence;
                                         break;
                                     case 3:
-                                        // Going back depends on the Player2 controller: a human
-                                        // controller returns to SelectPlayer2, and any other
-                                        // controller returns to SelectCPU.
+                                        // Going back depends on the controllers: a human Player2
+                                        // returns to SelectPlayer2, a human Player1 against the
+                                        // computer to SelectCPU, and two computers to SelectCPU2.
                                         if (PlayerController2 is HumanQuarrelCharacterController)
                                         {
                                             CurrentScene = SceneName.SelectPlayer2;
                                             break;
                                         }
-                                        CurrentScene = SceneName.SelectCPU;
+                                        CurrentScene = PlayerController1 is HumanQuarrelCharacterController ? SceneName.SelectCPU : SceneName.SelectCPU2;
                                         break;
                                     default:
                                         break;
@@ -589,7 +590,7 @@ namespace Quarrel
                                         CurrentScene = SceneName.Violence;
                                         break;
                                     // Suspend discards the fight and nulls the fighters, stage and
-                                    // controllers. Paint reads them only in Violence and Pause,
+                                    // controllers. The tick reads them only in Violence and Pause,
                                     // and Violence is entered again only through SelectStage after
                                     // new characters are chosen.
                                     case 2:
@@ -674,7 +675,7 @@ namespace Quarrel
                         string name = Path.GetRandomFileName();
                         // A bitmap created in memory has no file encoder of its own, so Image.Save
                         // with only a file name writes it as PNG.
-                        ScreenSnapshot.Save("screenshots\\" + Path.GetFileNameWithoutExtension(name) + ".png");
+                        ScreenSnapshot.Save("screenshots/" + Path.GetFileNameWithoutExtension(name) + ".png");
                         break;
                     }
                 default:
@@ -752,7 +753,6 @@ namespace Quarrel
             this.pictureBox1.Size = new System.Drawing.Size(632, 453);
             this.pictureBox1.TabIndex = 0;
             this.pictureBox1.TabStop = false;
-            this.pictureBox1.Paint += new System.Windows.Forms.PaintEventHandler(this.pictureBox1_Paint);
             // 
             // timer1
             // 

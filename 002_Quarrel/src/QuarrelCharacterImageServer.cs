@@ -68,7 +68,7 @@ namespace Quarrel
         {
             // RootDirectory is concatenated directly, so it must end with a path separator or the
             // side folder name fuses with it.
-            string fileName=_RootDirectory+SideDir+"\\"+state+"."+_ExtensionFilter;
+            string fileName=_RootDirectory+SideDir+"/"+state+"."+_ExtensionFilter;
             return LoadQuarrelCharacterImageServerImageByFileName(fileName, Side, info);}
         
         /// <summary>
@@ -87,8 +87,8 @@ namespace Quarrel
             if(!Directory.Exists(RootDirectoryAdd)) Directory.CreateDirectory(RootDirectoryAdd);
             RootDirectoryAdd=_RootDirectory+_RDir;
             if(!Directory.Exists(RootDirectoryAdd)) Directory.CreateDirectory(RootDirectoryAdd);
-            _LInfo=LoadOneInfo(_RootDirectory+_LDir+"\\"+_InfoFileName);
-            _RInfo=LoadOneInfo(_RootDirectory+_RDir+"\\"+_InfoFileName);}
+            _LInfo=LoadOneInfo(_RootDirectory+_LDir+"/"+_InfoFileName);
+            _RInfo=LoadOneInfo(_RootDirectory+_RDir+"/"+_InfoFileName);}
             
             
         private InfoEntry[] LoadOneInfo(string file)
@@ -113,11 +113,11 @@ namespace Quarrel
         private uint GenerateMissingSide(string AvailibleDir, string MissingDir, Dictionary<string,QuarrelCharacterImageServerImage> MissingSide)
         {
             uint GenerationCount=0;
-            string[] filesAvailible=Directory.GetFiles(_RootDirectory+AvailibleDir+"\\", "*."+_ExtensionFilter);
+            string[] filesAvailible=Directory.GetFiles(_RootDirectory+AvailibleDir+"/", "*."+_ExtensionFilter);
             foreach(string availibleName in filesAvailible)
             {
                 string name=Path.GetFileNameWithoutExtension(availibleName);
-                string file=_RootDirectory+MissingDir+"\\"+name+"."+_ExtensionFilter;
+                string file=_RootDirectory+MissingDir+"/"+name+"."+_ExtensionFilter;
                 // Skips names already cached or already on disk, so existing hand-made sprites are
                 // never overwritten.
                 if(!MissingSide.ContainsKey(name) && !File.Exists(file))
@@ -196,7 +196,7 @@ namespace Quarrel
         /// </summary>
         private void Save(Dictionary<string,QuarrelCharacterImageServerImage> Side, string SideDir)
         {
-            FileStream fs=new FileStream(_RootDirectory+SideDir+"\\"+_InfoFileName, FileMode.Create, FileAccess.Write);
+            FileStream fs=new FileStream(_RootDirectory+SideDir+"/"+_InfoFileName, FileMode.Create, FileAccess.Write);
             XmlSerializer xs=new XmlSerializer(typeof(InfoEntry[]));
             InfoEntry[] LInfo=new InfoEntry[Side.Count];
             int n=0;

@@ -6,8 +6,8 @@ namespace Quarrel.Characters
 {
     public class The_Dude : IQuarrelCharacter
     {
-        public static string _RootDir = @"images\";
-        public static string _ImpactsFile = @"images\impacts.xml";
+        public static string _RootDir = @"images/";
+        public static string _ImpactsFile = @"images/impacts.xml";
 
         private const ushort _TotalHitsToS = 5;
         private const ushort _TotalLife = 100;

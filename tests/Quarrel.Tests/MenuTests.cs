@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
 
@@ -12,13 +13,13 @@ namespace Quarrel.Tests
             {
                 Assert.Equal("Quarrel", f.Text);
                 Assert.Equal(new[] { "FIGHT!", "OPTIONS", "THE AUTHOR", "QUIT" }, f.Texts());
-                int fight = f.HighlightRow();
+                int fight = f.RowOf(Color.HotPink);
                 f.Press(Keys.Up);
-                Assert.Equal(fight, f.HighlightRow());
+                Assert.Equal(fight, f.RowOf(Color.HotPink));
                 f.Press(Keys.Down);
-                Assert.Equal(fight + 100, f.HighlightRow());
+                Assert.Equal(fight + 100, f.RowOf(Color.HotPink));
                 f.Press(Keys.Down, Keys.Down, Keys.Down);
-                Assert.Equal(fight + 300, f.HighlightRow());
+                Assert.Equal(fight + 300, f.RowOf(Color.HotPink));
             }
         }
 

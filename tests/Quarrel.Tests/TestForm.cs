@@ -18,7 +18,28 @@ namespace Quarrel.Tests
 
         public TestForm()
         {
+            // The game reads images/ and writes screenshots/ beside the program.
+            System.IO.Directory.SetCurrentDirectory(System.AppDomain.CurrentDomain.BaseDirectory);
             Show();
+        }
+
+        public IQuarrelCharacter Player1 => Field<IQuarrelCharacter>("Player1");
+        public IQuarrelCharacter Player2 => Field<IQuarrelCharacter>("Player2");
+
+        public void Tick(int n)
+        {
+            for (int i = 0; i < n; i++) Tick();
+        }
+
+        /// <summary>
+        /// From the main menu through FIGHT!, the fight type (0 to 2) and The Dude for both
+        /// players to City.
+        /// </summary>
+        public void StartFight(int type)
+        {
+            Press(Keys.Enter);
+            for (int i = 0; i < type; i++) Press(Keys.Down);
+            Press(Keys.Enter, Keys.Down, Keys.Enter, Keys.Down, Keys.Enter, Keys.Down, Keys.Enter);
         }
 
         public void Press(params Keys[] keys)
@@ -57,14 +78,14 @@ namespace Quarrel.Tests
         public T Field<T>(string name) => (T)typeof(Form1).GetField(name, Private).GetValue(this);
 
         /// <summary>
-        /// The first row of the frame that holds the pink highlight, or -1.
+        /// The first row of the next frame that holds the colour, or -1.
         /// </summary>
-        public int HighlightRow()
+        public int RowOf(Color c)
         {
             Bitmap b = Tick();
             for (int y = 0; y < b.Height; y++)
                 for (int x = 0; x < b.Width; x++)
-                    if (b.GetPixel(x, y).ToArgb() == Color.HotPink.ToArgb())
+                    if (b.GetPixel(x, y).ToArgb() == c.ToArgb())
                         return y;
             return -1;
         }
