@@ -70,9 +70,8 @@ namespace Quarrel.Tests
         /// </summary>
         public List<string> Texts()
         {
-            ushort scene = System.Convert.ToUInt16(typeof(Form1).GetField("CurrentScene", Private).GetValue(this));
-            QuarrelText[] qts = (QuarrelText[])typeof(Form1).GetField("qts", Private).GetValue(this);
-            return qts.Where(q => q.Scene == scene).Select(q => q.t).ToList();
+            ushort scene = System.Convert.ToUInt16(Field<object>("CurrentScene"));
+            return Field<QuarrelText[]>("qts").Where(q => q.Scene == scene).Select(q => q.t).ToList();
         }
 
         public T Field<T>(string name) => (T)typeof(Form1).GetField(name, Private).GetValue(this);
