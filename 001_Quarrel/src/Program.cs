@@ -341,7 +341,11 @@ namespace Quarrel
                 }
             }
 
+            // The last frame is freed once it is replaced, and the Graphics once the frame is done.
+            g.Dispose();
+            Image last = pictureBox1.Image;
             pictureBox1.Image = b;
+            last?.Dispose();
         }
 
         private void Form1_KeyDown(object sender, KeyEventArgs e)

@@ -201,8 +201,11 @@ namespace Quarrel.Tests
                 f.Hold(Keys.D);
                 for (int i = 0; i < 5; i++) f.Controls[0].Refresh();
                 Assert.Equal(10, f.Player1.Body.X);
-                f.Tick();
+                Bitmap shown = f.Tick();
                 Assert.Equal(20, f.Player1.Body.X);
+                // The frame a tick replaces is freed, not left for the collector.
+                f.Tick();
+                Assert.Throws<ArgumentException>(() => shown.GetPixel(0, 0));
             }
         }
     }
