@@ -19,10 +19,10 @@ namespace Quarrel
         {
             this.Player=Player;
             if(!File.Exists(ImpactsFile))throw new ArgumentException("Файл \""+ImpactsFile+"\" не существует.");
-            FileStream fs=new FileStream(ImpactsFile,FileMode.Open,FileAccess.Read);
-            XmlSerializer xs=new XmlSerializer(typeof(Action_s_Impacts[]));
-            Impacts=(Action_s_Impacts[])xs.Deserialize(fs);
-            fs.Close();}
+            using(FileStream fs=new FileStream(ImpactsFile,FileMode.Open,FileAccess.Read))
+            {
+                XmlSerializer xs=new XmlSerializer(typeof(Action_s_Impacts[]));
+                Impacts=(Action_s_Impacts[])xs.Deserialize(fs);}}
             
         public BasicImpact[] GetPositionedImpact(string State, bool LookRight, Point p)
         {
@@ -40,14 +40,14 @@ namespace Quarrel
             return Positioned;}
                 
         /// <summary>
-        /// The first entry matching both State and LookRight wins; no match yields an empty array,
-        /// never null.
+        /// The first entry matching both State and LookRight wins; no match, or an entry without
+        /// hit areas, yields an empty array, never null.
         /// </summary>
         public BasicImpact[] GetImpact(string State, bool LookRight)
         {
             foreach(Action_s_Impacts ai in Impacts)
                 if(ai.LookRight==LookRight&&ai.State==State)
-                    return ai.BasicImpacts;
+                    return ai.BasicImpacts??new BasicImpact[0];
             return new BasicImpact[0];}
         
         static List<QuarrelCharacterAction_sBasicImpactsServer> QuarrelCharacterAction_sBasicImpactsServers=new List<QuarrelCharacterAction_sBasicImpactsServer>();

@@ -70,6 +70,15 @@ namespace Quarrel.Tests
         }
 
         [Fact]
+        public void AnEntryWithoutHitAreasHasNone()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "<ArrayOfAction_s_Impacts><Action_s_Impacts><LookRight>true</LookRight><State>Stand</State></Action_s_Impacts></ArrayOfAction_s_Impacts>");
+            var s = QuarrelCharacterAction_sBasicImpactsServer.Get("no areas test", file);
+            Assert.Empty(s.GetPositionedImpact("Stand", true, new Point(100, 50)));
+        }
+
+        [Fact]
         public void AMissingFileThrowsArgumentException()
         {
             Assert.Throws<ArgumentException>(() => QuarrelCharacterAction_sBasicImpactsServer.Get("missing test", "images/none.xml"));
