@@ -27,16 +27,17 @@ namespace Quarrel
         /// </summary>
         public static Bitmap MirrorImage(string FileIn,string FileOut)
         {
-            Bitmap iIn=new Bitmap(FileIn);
-            Bitmap iOut=new Bitmap(iIn.Width, iIn.Height);
-            int iIn_Width=iIn.Width;
-            for(int x=0;x<iIn_Width;x++)
-                for(int y=0;y<iIn.Height;y++)
-                    iOut.SetPixel(iIn_Width-x-1, y, iIn.GetPixel(x,y));
-            // Copies the palette so indexed images such as GIFs keep their colours.
-            iOut.Palette=iIn.Palette;
-            iOut.Save(FileOut);
-            return iOut;}
+            using(Bitmap iIn=new Bitmap(FileIn))
+            {
+                Bitmap iOut=new Bitmap(iIn.Width, iIn.Height);
+                int iIn_Width=iIn.Width;
+                for(int x=0;x<iIn_Width;x++)
+                    for(int y=0;y<iIn.Height;y++)
+                        iOut.SetPixel(iIn_Width-x-1, y, iIn.GetPixel(x,y));
+                // Copies the palette so indexed images such as GIFs keep their colours.
+                iOut.Palette=iIn.Palette;
+                iOut.Save(FileOut);
+                return iOut;}}
         
         public Image GetImage(string state, bool LookRight)
         {
@@ -96,10 +97,8 @@ namespace Quarrel
             if(File.Exists(file))
             {
                 XmlSerializer xs=new XmlSerializer(typeof(InfoEntry[]));
-                FileStream fs=new FileStream(file, FileMode.Open, FileAccess.Read);
-                InfoEntry[] _Info=(InfoEntry[])xs.Deserialize(fs);
-                fs.Close();
-                return _Info;}
+                using(FileStream fs=new FileStream(file, FileMode.Open, FileAccess.Read))
+                    return (InfoEntry[])xs.Deserialize(fs);}
             return null;}
         
         public uint GenerateMissing()
@@ -122,7 +121,7 @@ namespace Quarrel
                 // never overwritten.
                 if(!MissingSide.ContainsKey(name) && !File.Exists(file))
                 {
-                    MirrorImage(availibleName, file);
+                    MirrorImage(availibleName, file).Dispose();
                     GenerationCount++;}}
             return GenerationCount;}
             
