@@ -32,8 +32,8 @@ namespace Quarrel
 
         public static void InitInputDevice(Control o)
         {
-            // Any failure here is swallowed, leaving InputDevice null or unacquired; callers find
-            // out only when Commands is read.
+            // A failure is shown to the player and leaves InputDevice null, so Commands then reads
+            // no keys instead of throwing in the middle of a fight.
             try
             {
                 InputDevice = new Microsoft.DirectX.DirectInput.Device(SystemGuid.Keyboard);
@@ -43,7 +43,11 @@ namespace Quarrel
                 InputDevice.SetCooperativeLevel((Control)o, CooperativeLevelFlags.NonExclusive | CooperativeLevelFlags.Background);
                 InputDevice.Acquire();
             }
-            catch { }
+            catch (Exception e)
+            {
+                InputDevice = null;
+                MessageBox.Show(e.Message, "Quarrel");
+            }
         }
 
         /// <summary>
@@ -77,8 +81,12 @@ namespace Quarrel
                 // that is not held leaves its flag at the default.
                 QuarrelCharacterCommands ret = QuarrelCharacterCommands.Default();
                 // Reads a snapshot of every key held right now, so keys pressed and released
-                // between two reads are not seen. This throws if InitInputDevice was never called
-                // or failed silently, since InputDevice is then still null.
+                // between two reads are not seen. Without a device, from InitInputDevice never
+                // called or failed, no key is held.
+                if (InputDevice == null)
+                {
+                    return ret;
+                }
                 Microsoft.DirectX.DirectInput.KeyboardState ks = InputDevice.GetCurrentKeyboardState();
                 switch (_KeyBoardSettings)
                 {
