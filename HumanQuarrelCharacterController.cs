@@ -12,7 +12,7 @@ namespace Quarrel
     {
         public enum KeyBoardSettings
         {
-            Type1, Type2, Player1 = Type1, Player2 = Type2
+            Player1, Player2
         }
 
         public static Microsoft.DirectX.DirectInput.Device InputDevice = null;
@@ -90,7 +90,7 @@ namespace Quarrel
                 Microsoft.DirectX.DirectInput.KeyboardState ks = InputDevice.GetCurrentKeyboardState();
                 switch (_KeyBoardSettings)
                 {
-                    case KeyBoardSettings.Type1:
+                    case KeyBoardSettings.Player1:
                         if (ks[Microsoft.DirectX.DirectInput.Key.W])
                         {
                             ret.Up = true;
@@ -120,7 +120,7 @@ namespace Quarrel
                             ret.Action3 = true;
                         }
                         break;
-                    case KeyBoardSettings.Type2:
+                    case KeyBoardSettings.Player2:
                         if (ks[Microsoft.DirectX.DirectInput.Key.Up])
                         {
                             ret.Up = true;

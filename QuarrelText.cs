@@ -15,14 +15,14 @@ namespace Quarrel
                 QuarrelText qt = qts[i];
                 if (qt.state == QuarrelText.QuarrelTextState.Selected && qt.Scene == scene)
                 {
-                    // Disabled items are skipped, so the highlight jumps over them to the next
-                    // Unselected item of the same scene; there is no wrap-around at the end.
+                    // Decoration items are skipped, so the highlight jumps over them to the next
+                    // NotSelected item of the same scene; there is no wrap-around at the end.
                     for (uint j = i + 1; j < qts.Length; j++)
                     {
                         QuarrelText qt2 = qts[j];
-                        if (qt2.Scene == scene && qt2.state == QuarrelText.QuarrelTextState.Unselected)
+                        if (qt2.Scene == scene && qt2.state == QuarrelText.QuarrelTextState.NotSelected)
                         {
-                            qt.state = QuarrelText.QuarrelTextState.Unselected;
+                            qt.state = QuarrelText.QuarrelTextState.NotSelected;
                             qt2.state = QuarrelText.QuarrelTextState.Selected;
                             return true;
                         }
@@ -48,9 +48,9 @@ namespace Quarrel
                     for (int j = i - 1; j >= 0; j--)
                     {
                         QuarrelText qt2 = qts[j];
-                        if (qt2.Scene == scene && qt2.state == QuarrelText.QuarrelTextState.Unselected)
+                        if (qt2.Scene == scene && qt2.state == QuarrelText.QuarrelTextState.NotSelected)
                         {
-                            qt.state = QuarrelText.QuarrelTextState.Unselected;
+                            qt.state = QuarrelText.QuarrelTextState.NotSelected;
                             qt2.state = QuarrelText.QuarrelTextState.Selected;
                             return true;
                         }
@@ -63,8 +63,8 @@ namespace Quarrel
 
         public static ushort? GetSelected(QuarrelText[] qts, ushort scene)
         {
-            // Counts every item of the scene, Disabled ones included, so for scene items
-            // [Unselected, Disabled, Selected] the result is 2.
+            // Counts every item of the scene, Decoration ones included, so for scene items
+            // [NotSelected, Decoration, Selected] the result is 2.
             ushort index = 0;
             for (uint i = 0; i < qts.Length; i++)
             {
@@ -92,20 +92,18 @@ namespace Quarrel
         // Selected
         static Font SelectedFont = new Font(new FontFamily("Arial"), 24, FontStyle.Bold);
         static Brush SelectedBrush = Brushes.HotPink;
-        // Unselected
-        static Font UnselectedFont = new Font(new FontFamily("Arial"), 24, FontStyle.Bold);
-        static Brush UnselectedBrush = Brushes.Gray;
-        // Disabled
-        static Font DisabledFont = new Font(new FontFamily("Arial"), 24, FontStyle.Bold);
-        static Brush DisabledBrush = Brushes.DarkGray;
+        // NotSelected
+        static Font NotSelectedFont = new Font(new FontFamily("Arial"), 24, FontStyle.Bold);
+        static Brush NotSelectedBrush = Brushes.Gray;
+        // Decoration
+        static Font DecorationFont = new Font(new FontFamily("Arial"), 24, FontStyle.Bold);
+        static Brush DecorationBrush = Brushes.DarkGray;
 
         public enum QuarrelTextState
         {
             Selected,
-            Unselected,
-            Disabled,
-            NotSelected = Unselected,
-            Decoration = Disabled
+            NotSelected,
+            Decoration
         }
         public QuarrelTextState state;
 
@@ -149,11 +147,11 @@ namespace Quarrel
                 case QuarrelText.QuarrelTextState.Selected:
                     g.DrawString(t, SelectedFont, SelectedBrush, x, y, StringFormat.GenericDefault);
                     break;
-                case QuarrelText.QuarrelTextState.Unselected:
-                    g.DrawString(t, UnselectedFont, UnselectedBrush, x, y, StringFormat.GenericDefault);
+                case QuarrelText.QuarrelTextState.NotSelected:
+                    g.DrawString(t, NotSelectedFont, NotSelectedBrush, x, y, StringFormat.GenericDefault);
                     break;
-                case QuarrelText.QuarrelTextState.Disabled:
-                    g.DrawString(t, DisabledFont, DisabledBrush, x, y, StringFormat.GenericDefault);
+                case QuarrelText.QuarrelTextState.Decoration:
+                    g.DrawString(t, DecorationFont, DecorationBrush, x, y, StringFormat.GenericDefault);
                     break;
             }
         }

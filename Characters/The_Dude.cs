@@ -100,12 +100,12 @@ namespace Quarrel.Characters
             CanStrikeFromJump = true;
             switch (pn)
             {
-                case PlayerNumber.One:
+                case PlayerNumber.Player1:
                     // Player one starts at x equal to WalkSpeed, 10 px, and player two at 500. Any
                     // other value throws.
                     Position = new Point(WalkSpeed, 300);
                     break;
-                case PlayerNumber.Two:
+                case PlayerNumber.Player2:
                     Position = new Point(500, 300);
                     break;
                 default:

@@ -20,7 +20,7 @@ namespace Quarrel.Tests
         [Fact]
         public void FeelImpactTakesDamageAndPushesTheWayOfTheStrike()
         {
-            The_Dude d = new The_Dude(PlayerNumber.One);
+            The_Dude d = new The_Dude(PlayerNumber.Player1);
             Assert.False(d.FeelImpact(Strike(new Rectangle(200, 300, 10, 10), 5, true)));
             Assert.Equal(100, d.Life);
 
@@ -35,7 +35,7 @@ namespace Quarrel.Tests
         [Fact]
         public void DamageBeyondTheLifeLeftKillsOnce()
         {
-            The_Dude d = new The_Dude(PlayerNumber.Two);
+            The_Dude d = new The_Dude(PlayerNumber.Player2);
             d.Hit(99, 0);
             Assert.False(d.IsDead);
             BasicImpact[] twice = { Strike(d.Body, 3, true)[0], Strike(d.Body, 3, true)[0] };
