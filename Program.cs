@@ -236,7 +236,7 @@ namespace Quarrel
         {
             // Each tick builds one frame. Setting pictureBox1.Image repaints the picture box, so
             // the frame must not be built from its Paint event, or every paint would queue the next.
-            pictureBox1_Paint(sender, null);
+            DrawFrame();
         }
 
         private void DrawStageAndPlayers(Graphics g)
@@ -267,7 +267,7 @@ namespace Quarrel
             }
         }
 
-        private void pictureBox1_Paint(object sender, PaintEventArgs e)
+        private void DrawFrame()
         {
             // Each tick produces a new bitmap that becomes pictureBox1.Image. The screenshot key
             // saves that image, so a screenshot holds the last frame built here.

@@ -60,8 +60,8 @@ namespace Quarrel
             foreach(QuarrelCharacterAction_sBasicImpactsServer qcabisi in QuarrelCharacterAction_sBasicImpactsServers)
                 if(qcabisi.Player==Player)
                     return qcabisi;
-            QuarrelCharacterAction_sBasicImpactsServer qcābis=new QuarrelCharacterAction_sBasicImpactsServer(Player, ImpactsFile);
-            QuarrelCharacterAction_sBasicImpactsServers.Add(qcābis);
-            return qcābis;}
+            QuarrelCharacterAction_sBasicImpactsServer qcabis=new QuarrelCharacterAction_sBasicImpactsServer(Player, ImpactsFile);
+            QuarrelCharacterAction_sBasicImpactsServers.Add(qcabis);
+            return qcabis;}
     }
 }

@@ -131,9 +131,8 @@ namespace Quarrel
             qcabi.i=Image.FromFile(filename);
             qcabi.filename=filename;
             qcabi.Name=Path.GetFileNameWithoutExtension(filename);
-            // Despite its name, this flag is true when no offset entry matched; then the offset
-            // defaults to (0,0).
-            bool HasOffsetInfo=true;
+            // When no offset entry matches, the offset defaults to (0,0).
+            bool NoOffsetInfo=true;
             if(info!=null)
             {
                 foreach(InfoEntry inf in info)
@@ -141,9 +140,9 @@ namespace Quarrel
                     if(inf.name==qcabi.Name)
                     {
                         qcabi.offset=inf.offset;
-                        HasOffsetInfo=false;
+                        NoOffsetInfo=false;
                         break;}}}
-            if(HasOffsetInfo)
+            if(NoOffsetInfo)
             {
                 qcabi.offset=new Point(0,0);}
             // Add throws on a duplicate name, so callers check ContainsKey first.
@@ -197,7 +196,7 @@ namespace Quarrel
         {
             FileStream fs=new FileStream(_RootDirectory+SideDir+"/"+_InfoFileName, FileMode.Create, FileAccess.Write);
             XmlSerializer xs=new XmlSerializer(typeof(InfoEntry[]));
-            InfoEntry[] LInfo=new InfoEntry[Side.Count];
+            InfoEntry[] Info=new InfoEntry[Side.Count];
             int n=0;
             foreach(QuarrelCharacterImageServerImage CharA in Side.Values)
             {
@@ -207,9 +206,9 @@ namespace Quarrel
                     name=CharA.Name,
                     offset=CharA.offset
                 };
-                LInfo[n]=ie;
+                Info[n]=ie;
                 n++;}
-                xs.Serialize(fs, LInfo);
+                xs.Serialize(fs, Info);
                 fs.Close();}
             
         class QuarrelCharacterImageServerImage

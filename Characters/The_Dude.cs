@@ -57,7 +57,7 @@ namespace Quarrel.Characters
 
         private ushort _HitsToS;
         private ushort _Life;
-        private readonly Size Resource1_stand_0_Size;
+        private readonly Size StandSize;
         private bool LookRight;
         private Point Position;
         private readonly QuarrelCharacterImageServer ImageServer;
@@ -90,7 +90,7 @@ namespace Quarrel.Characters
             ImageServer = QuarrelCharacterImageServer.Get(The_Dude._RootDir);
             ImpactServer = QuarrelCharacterAction_sBasicImpactsServer.Get(Name, ImpactsFile);
 
-            Resource1_stand_0_Size = ImageServer.GetImage(TheDudeState.Stand.ToString(), true).Size;
+            StandSize = ImageServer.GetImage(TheDudeState.Stand.ToString(), true).Size;
 
             v = new Point(0,0);
             LookRight = true;
@@ -436,7 +436,7 @@ namespace Quarrel.Characters
             get
             {
                 // The body box always has the standing image size, whatever state is drawn.
-                Rectangle rect = new Rectangle(Position, this.Resource1_stand_0_Size);
+                Rectangle rect = new Rectangle(Position, this.StandSize);
                 return rect;
             }
         }

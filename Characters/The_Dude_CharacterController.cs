@@ -64,18 +64,18 @@ namespace Quarrel.Characters
                         imp_s_1.CopyTo(my_imp, n);
                         n += imp_s_1.Length;
 
-                        bool HitEnemyOk = true;
+                        bool EnemyOutOfReach = true;
                         foreach (BasicImpact mu in my_imp)
                         {
                             Rectangle mui = mu.r;
                             if (mui.IntersectsWith(enemy.Body))
                             {
-                                HitEnemyOk = false;
+                                EnemyOutOfReach = false;
                                 break;
                             }
                         }
 
-                        if (HitEnemyOk)
+                        if (EnemyOutOfReach)
                         {
                             // The controller walks toward the enemy only while there is a gap
                             // between the bodies. If the bodies touch but no strike reaches, it
