@@ -40,7 +40,7 @@ namespace Quarrel
                 // NonExclusive with Background lets other programs keep using the keyboard and
                 // keeps input arriving even when the given control lacks focus, so two players on
                 // one keyboard both read the same device.
-                InputDevice.SetCooperativeLevel((Control)o, CooperativeLevelFlags.NonExclusive | CooperativeLevelFlags.Background);
+                InputDevice.SetCooperativeLevel(o, CooperativeLevelFlags.NonExclusive | CooperativeLevelFlags.Background);
                 InputDevice.Acquire();
             }
             catch (Exception e)

@@ -34,8 +34,7 @@ namespace Quarrel
             {
                 BasicImpact bi=bia[i];
                 // Example: stored rectangle (5,10,20,8) with p=(100,50) becomes (105,60,20,8).
-                Rectangle r=new Rectangle(bi.r.Left+p.X, bi.r.Top+p.Y, bi.r.Width, bi.r.Height);
-                bi.r=r;
+                bi.r=new Rectangle(bi.r.Left+p.X, bi.r.Top+p.Y, bi.r.Width, bi.r.Height);
                 Positioned[i]=bi;}
             return Positioned;}
                 

@@ -30,10 +30,9 @@ namespace Quarrel
             using(Bitmap iIn=new Bitmap(FileIn))
             {
                 Bitmap iOut=new Bitmap(iIn.Width, iIn.Height);
-                int iIn_Width=iIn.Width;
-                for(int x=0;x<iIn_Width;x++)
+                for(int x=0;x<iIn.Width;x++)
                     for(int y=0;y<iIn.Height;y++)
-                        iOut.SetPixel(iIn_Width-x-1, y, iIn.GetPixel(x,y));
+                        iOut.SetPixel(iIn.Width-x-1, y, iIn.GetPixel(x,y));
                 // Copies the palette so indexed images such as GIFs keep their colours.
                 iOut.Palette=iIn.Palette;
                 iOut.Save(FileOut);
@@ -41,8 +40,7 @@ namespace Quarrel
         
         public Image GetImage(string state, bool LookRight)
         {
-            QuarrelCharacterImageServerImage i=GetQuarrelCharacterImageServerImage(state,LookRight);
-            return i.i;}
+            return GetQuarrelCharacterImageServerImage(state,LookRight).i;}
             
         private QuarrelCharacterImageServerImage GetQuarrelCharacterImageServerImage(string state, bool LookRight)
         {
@@ -62,8 +60,7 @@ namespace Quarrel
             QuarrelCharacterImageServerImage i=GetQuarrelCharacterImageServerImage(state, LookRight);
             // The stored offset shifts the sprite so frames of different size line up at the same
             // location.
-            var resiloc=new Point(location.X+i.offset.X, location.Y+i.offset.Y);
-            g.DrawImage(i.i, resiloc);}
+            g.DrawImage(i.i, new Point(location.X+i.offset.X, location.Y+i.offset.Y));}
         
         private QuarrelCharacterImageServerImage LoadQuarrelCharacterImageServerImage(string state, Dictionary<string,QuarrelCharacterImageServerImage> Side, string SideDir,InfoEntry[] info)
         {

@@ -436,8 +436,7 @@ namespace Quarrel.Characters
             get
             {
                 // The body box always has the standing image size, whatever state is drawn.
-                Rectangle rect = new Rectangle(Position, this.StandSize);
-                return rect;
+                return new Rectangle(Position, this.StandSize);
             }
         }
 

@@ -67,8 +67,7 @@ namespace Quarrel.Characters
                         bool EnemyOutOfReach = true;
                         foreach (BasicImpact mu in my_imp)
                         {
-                            Rectangle mui = mu.r;
-                            if (mui.IntersectsWith(enemy.Body))
+                            if (mu.r.IntersectsWith(EnemyBody))
                             {
                                 EnemyOutOfReach = false;
                                 break;
@@ -104,8 +103,7 @@ namespace Quarrel.Characters
                             // are 1 in 4 for Action1, 2 in 4 for Action2 and 1 in 4 for both. Both
                             // becomes the special strike only when the counter allows it, and a
                             // plain Action1 strike otherwise.
-                            int n1 = r.Next(4);
-                            switch (n1)
+                            switch (r.Next(4))
                             {
                                 case 0:
                                     qcc.Action1 = true;
